@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
@@ -202,6 +203,19 @@ namespace Galvator.Util
         public static Lazy<T> Create<T>(Func<T> factory)
         {
             return new Lazy<T>(factory);
+        }
+    }
+
+    ///////////////////////////////////////////////////////////////////////////////
+
+    public static class PropertyChangedEventHandlerExtensions
+    {
+        public static void Raise(this PropertyChangedEventHandler handler, object sender, PropertyChangedEventArgs e)
+        {
+            if (handler != null)
+            {
+                handler(sender, e);
+            }
         }
     }
 
