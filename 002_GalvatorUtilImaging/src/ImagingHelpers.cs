@@ -26,8 +26,9 @@ namespace Galvator.Util.Imaging
 
 			matrix.Rotate(degRotate);
 
+			// The mirror follows the rotation, as GetAdjustment's pairs mean.
 			if (fFlip)
-				matrix.Scale(-1, 1);
+				matrix.Scale(-1, 1, MatrixOrder.Append);
 
 			// Two opposite corners are enough to find the offset after a rotation by a multiple of
 			// 90 degrees.
