@@ -238,8 +238,8 @@ namespace Galvator.Util.Imaging
 				return null;
 
 			// calculate the resize dims
-			var sizeDrawn = irs.DrawnSizeForSettings(
-				ImagingExtensions.TransformRectangleSquareRotate(matrixTransform, rectCrop).Size);
+			var sizeSource = ImagingExtensions.TransformRectangleSquareRotate(matrixTransform, rectCrop).Size;
+			var sizeDrawn = irs.DrawnSizeForSettings(sizeSource);
 
 			// calculate new size
 			Size sizeFinal;
@@ -249,7 +249,10 @@ namespace Galvator.Util.Imaging
 			// and padded; otherwise the output shrinks to the drawn size.
 			if (irs.UseWidthAndHeight && irs.PreserveAspect && !irs.Trim)
 			{
-				sizeFinal = irs.OutputSize;
+				// With MaySwap the box turns to the source's shape, as DrawnSizeForSettings turns it.
+				sizeFinal = irs.MaySwap && (irs.OutputSize.Width < irs.OutputSize.Height) != (sizeSource.Width < sizeSource.Height)
+					? new Size(irs.OutputSize.Height, irs.OutputSize.Width)
+					: irs.OutputSize;
 				ptCenter = (fNeedTransparent = (sizeFinal != sizeDrawn))
 					? new Point((sizeFinal.Width - sizeDrawn.Width) / 2, (sizeFinal.Height - sizeDrawn.Height) / 2)
 					: default(Point);
