@@ -98,15 +98,23 @@ namespace Galvator.Util.Imaging
 			set;
 		}
 
-		public Size DrawnSizeForSettings(Size sizeOriginal)
+		/// <summary>
+		/// The output box for a source of the given size.
+		/// </summary>
+		internal Size OutputSizeFor(Size sizeOriginal)
 		{
 			// With MaySwap, the box is turned to match the source's portrait or landscape shape,
 			// e.g. a 800x600 box becomes 600x800 for a 300x400 source.
-			Size size = MaySwap
+			return MaySwap
 				? (OutputSize.Width < OutputSize.Height) != (sizeOriginal.Width < sizeOriginal.Height)
 					? new Size(OutputSize.Height, OutputSize.Width)
 					: OutputSize
 				: OutputSize;
+		}
+
+		public Size DrawnSizeForSettings(Size sizeOriginal)
+		{
+			Size size = OutputSizeFor(sizeOriginal);
 
 			if (PreserveAspect)
 			{

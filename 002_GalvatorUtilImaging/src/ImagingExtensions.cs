@@ -249,10 +249,8 @@ namespace Galvator.Util.Imaging
 			// and padded; otherwise the output shrinks to the drawn size.
 			if (irs.UseWidthAndHeight && irs.PreserveAspect && !irs.Trim)
 			{
-				// With MaySwap the box turns to the source's shape, as DrawnSizeForSettings turns it.
-				sizeFinal = irs.MaySwap && (irs.OutputSize.Width < irs.OutputSize.Height) != (sizeSource.Width < sizeSource.Height)
-					? new Size(irs.OutputSize.Height, irs.OutputSize.Width)
-					: irs.OutputSize;
+				// The box turns with MaySwap, as it does for the drawn size.
+				sizeFinal = irs.OutputSizeFor(sizeSource);
 				ptCenter = (fNeedTransparent = (sizeFinal != sizeDrawn))
 					? new Point((sizeFinal.Width - sizeDrawn.Width) / 2, (sizeFinal.Height - sizeDrawn.Height) / 2)
 					: default(Point);
