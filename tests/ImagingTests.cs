@@ -80,6 +80,16 @@ namespace Galvator.Util.Tests
                     _AssertColour(Color.Blue, image, 5, 5);
                 }
                 Assert.Null(bmp.Resize(new ImageResizeSettings(20, 10)));
+
+                // A GIF loads with an indexed palette, which Graphics can't draw on.
+                var stream = new MemoryStream();
+                bmp.Save(stream, ImageFormat.Gif);
+                using (var gif = Image.FromStream(stream))
+                using (var image = gif.Resize(new ImageResizeSettings(10, 5)))
+                {
+                    _AssertColour(((Bitmap)gif).GetPixel(0, 0), image, 2, 2);
+                    _AssertColour(((Bitmap)gif).GetPixel(19, 0), image, 7, 2);
+                }
             }
         }
 

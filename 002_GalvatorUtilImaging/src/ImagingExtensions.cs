@@ -212,7 +212,8 @@ namespace Galvator.Util.Imaging
 
 		public static Image Resize(this Image image, ImageResizeSettings irs)
 		{
-			return Resize(image, irs, new Rectangle(default(Point), image.Size), new Matrix());
+			using (var matrix = new Matrix())
+				return Resize(image, irs, new Rectangle(default(Point), image.Size), matrix);
 		}
 
 		public static Image Resize(this Image image, ImageResizeSettings irs, Matrix matrixTransform)
@@ -262,9 +263,9 @@ namespace Galvator.Util.Imaging
 				fNeedTransparent = false;
 			}
 
-			// create dest
+			// create dest; Graphics can't draw on an indexed palette, so such images get 32-bit colour
 			var imageDest = new Bitmap(sizeFinal.Width, sizeFinal.Height,
-				fNeedTransparent
+				fNeedTransparent || (image.PixelFormat & PixelFormat.Indexed) != 0
 					? PixelFormat.Format32bppArgb
 					: image.PixelFormat);
 
@@ -276,6 +277,7 @@ namespace Galvator.Util.Imaging
 				// The destination rect is mapped back through the inverse, since gfx.Transform
 				// reapplies the forward matrix when drawing.
 				var rectDest = ImagingExtensions.TransformRectangleSquareRotate(matrixInverse, new Rectangle(ptCenter, sizeDrawn));
+				matrixInverse.Dispose();
 
 				_RenderResized(image, irs, rectCrop, matrixTransform, rectDest, fNeedTransparent, gfx);
 			}
@@ -290,12 +292,14 @@ namespace Galvator.Util.Imaging
 			if (quality < 0 || quality > 100)
 				throw new ArgumentException("value must be between 0 and 100 inclusive", "quality");
 
-			var parms = new EncoderParameters(1);
-			// Null if no JPEG encoder is installed.
-			var ici = _IciLookupCodec("image/jpeg");
+			using (var parms = new EncoderParameters(1))
+			{
+				// Null if no JPEG encoder is installed.
+				var ici = _IciLookupCodec("image/jpeg");
 
-			parms.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)quality);
-			image.Save(strFilename, ici, parms);
+				parms.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)quality);
+				image.Save(strFilename, ici, parms);
+			}
 		}
 
 		// private static helpers
@@ -313,7 +317,7 @@ namespace Galvator.Util.Imaging
 			RectangleF rectfSource = rectSource;
 
 			// when scaling, inflate the dest by a few pixels
-			if (image.Width != rectDest.Width || image.Height != rectDest.Height)
+			if (rectSource.Width != rectDest.Width || rectSource.Height != rectDest.Height)
 			{
 				// Growing the destination by about 3 pixels with the same scale on both axes, kept
 				// centred, pushes edge interpolation outside the visible area.

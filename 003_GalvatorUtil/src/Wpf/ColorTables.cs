@@ -31,9 +31,9 @@ namespace Galvator.Util.Wpf
 
         public static GradientStopCollection RainbowGradientStops
         {
-            // Returns a new collection on each call, so callers may change it without altering the
-            // shared rainbow stops.
-            get { return new GradientStopCollection(_rainbowPoints); }
+            // Returns a new collection of copied stops on each call, so callers may change it
+            // without altering the shared rainbow stops.
+            get { return _rainbowPoints.Clone(); }
         }
 
         private readonly Color[] _table;
