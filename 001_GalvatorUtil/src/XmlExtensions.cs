@@ -88,12 +88,12 @@ namespace Galvator.Util
             // search goes on to later siblings.
             Func<XElement, bool> f = (XElement e) =>
             {
-                XAttribute o = e.Attribute(XName.Get(strAttribute));
-                if (o == null)
+                XAttribute att = e.Attribute(XName.Get(strAttribute));
+                if (att == null)
                 {
                     return false;
                 }
-                return o.Value.Equals(strAttrValue, StringComparison.InvariantCultureIgnoreCase);
+                return att.Value.Equals(strAttrValue, StringComparison.InvariantCultureIgnoreCase);
             };
             // The first matching child wins; later duplicates with the same attribute value are
             // ignored.
@@ -154,18 +154,18 @@ namespace Galvator.Util
 
         public static int RequiredNumericAttribute(this XElement xelm, string strName, int iMin, int iMax)
         {
-            string i = XmlExtensions.RequiredAttribute(xelm, XName.Get(strName));
-            int ixResult;
+            string strValue = XmlExtensions.RequiredAttribute(xelm, XName.Get(strName));
+            int iResult;
             // Both bounds are inclusive: with iMin 1 and iMax 10, "10" passes and "11" or "abc"
             // throws the same range message.
-            if (!Int32.TryParse(i, out ixResult) || ixResult < iMin || iMax < ixResult)
+            if (!Int32.TryParse(strValue, out iResult) || iResult < iMin || iMax < iResult)
             {
                 throw new ArgumentException(
                     String.Format(
                         "\"{0}\" attribute must represent an integer between {1} and {2} inclusive",
                         strName, iMin.ToString(), iMax.ToString()));
             }
-            return ixResult;
+            return iResult;
         }
 
         public static bool RequiredBoolAttribute(this XElement xelm, string strName)
