@@ -118,8 +118,8 @@ namespace Galvator.Util.Imaging
 			{
 				var clr = table[i];
 				// Scales each colour so R+G+B is 255, giving every entry equal summed brightness.
-				double luma = clr.R + clr.G + clr.B;
-				var scale = 255 / luma;
+				double sum = clr.R + clr.G + clr.B;
+				var scale = 255 / sum;
 				rgclr[i] = Color.FromArgb(
 					(int)(clr.R * scale + 0.5),
 					(int)(clr.G * scale + 0.5),

@@ -342,11 +342,11 @@ namespace Galvator.Util.Imaging
 			catch { return null; }
 		}
 
-		private static ImageCodecInfo _IciLookupCodec(string strCodecName)
+		private static ImageCodecInfo _IciLookupCodec(string strMimeType)
 		{
 			var codecs = ImageCodecInfo.GetImageEncoders();
 			for (int i = 0; i < codecs.Length; i++)
-				if (codecs[i].MimeType == strCodecName)
+				if (codecs[i].MimeType == strMimeType)
 					return codecs[i];
 
 			return null;
