@@ -125,9 +125,9 @@ namespace Galvator.Util.Imaging
 				float scaleX = float.MaxValue, scaleY = float.MaxValue;
 	
 				if (UseWidth)
-					scaleX = (float)size.Width / (float)sizeOriginal.Width;
+					scaleX = (float)size.Width / sizeOriginal.Width;
 				if (UseHeight)
-					scaleY = (float)size.Height / (float)sizeOriginal.Height;
+					scaleY = (float)size.Height / sizeOriginal.Height;
 	
 				var scale = Math.Min(scaleX, scaleY);
 				// Rounds to nearest, e.g. 1000x750 into 800x800 gives scale 0.8 and 800x600.

@@ -57,9 +57,8 @@ namespace Galvator.Util.Imaging
 			if (matrix.IsIdentity)
 				return rect;
 
-			bool f;
-			rect = TransformRectangle(matrix, rect, out f);
-			return rect;
+			bool fSquareRotation;
+			return TransformRectangle(matrix, rect, out fSquareRotation);
 		}
 
 		/// <summary>

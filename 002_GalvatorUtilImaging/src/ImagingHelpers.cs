@@ -11,11 +11,8 @@ namespace Galvator.Util.Imaging
 		{
 			// Copying into a new Bitmap lets the source image be disposed, which releases the file
 			// that Image.FromFile keeps open.
-			Image imageFile = null;
 			using (var image = Image.FromFile(strSource))
-				imageFile = new Bitmap(image);
-
-			return imageFile;
+				return new Bitmap(image);
 		}
 
 		public static Matrix GetTransformForAdjustment(int degRotate, bool fFlip, Size sizeImage)
