@@ -226,14 +226,14 @@ namespace Galvator.Util.Wpf
 
             foreach (var range in ranges)
             {
-                int temp = (int)Math.Round(range.ColorCount / range.OffsetLength);
-                if (temp > outputCount)
+                int rangeNeededCount = (int)Math.Round(range.ColorCount / range.OffsetLength);
+                if (rangeNeededCount > outputCount)
                 {
-                    outputCount = temp;
+                    outputCount = rangeNeededCount;
                 }
             }
 
-            /// Always start with this color
+            // Always start with this color
             yield return stops[0].Color;
 
             foreach (var range in ranges)

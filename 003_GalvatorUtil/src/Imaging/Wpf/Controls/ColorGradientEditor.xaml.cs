@@ -44,21 +44,21 @@ namespace Galvator.Util.Imaging.Wpf.Controls
 			_SliderItems = _BuildSliderItems(GradientStops, (IValueConverter)FindResource("colorToBrushConverter1"));
 			_RegisterBinding(multiSlider1, MultiSlider.ItemsSourceProperty, this, SliderItemsProperty);
 		}
-		private static ObservableCollection<MultiSliderItem> _BuildSliderItems(GradientStopCollection GradientStops, IValueConverter colorConverter)
+		private static ObservableCollection<MultiSliderItem> _BuildSliderItems(GradientStopCollection gradientStops, IValueConverter colorConverter)
 		{
 			// One new item per stop. Repeat holds a single delegate, but select calls it again for
 			// each position, so the items are distinct.
 			var items =
 				new ObservableCollection<MultiSliderItem>(
-					from func in Enumerable.Repeat(new Func<MultiSliderItem>(() => new MultiSliderItem()), GradientStops.Count) 
+					from func in Enumerable.Repeat(new Func<MultiSliderItem>(() => new MultiSliderItem()), gradientStops.Count) 
 					select func());
 			for (var i = 0; i < items.Count; i++)
 			{
-				_RegisterBinding(items[i], MultiSliderItem.ThumbBrushProperty, GradientStops[i], GradientStop.ColorProperty, colorConverter);
+				_RegisterBinding(items[i], MultiSliderItem.ThumbBrushProperty, gradientStops[i], GradientStop.ColorProperty, colorConverter);
 				// Value is set before the two-way offset binding is made, so the stop's offset is
 				// taken up first and is not overwritten from the item's default of 0.
-				items[i].Value = GradientStops[i].Offset;
-				_RegisterBinding(GradientStops[i], GradientStop.OffsetProperty, items[i], MultiSliderItem.ValueProperty);
+				items[i].Value = gradientStops[i].Offset;
+				_RegisterBinding(gradientStops[i], GradientStop.OffsetProperty, items[i], MultiSliderItem.ValueProperty);
 			}
 			// The first and last stops are pinned to 0 and 1. Middle stops are bound to their
 			// neighbours' values, so a thumb cannot pass another. With fewer than one stop this
